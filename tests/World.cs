@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The game as the host runs it, against the server stand-in on a free port.</summary>
+public sealed class World : IDisposable
+{
+    public readonly GameServer Server;
+    public readonly string Url;
+    static readonly HttpClient client = new HttpClient();
+    readonly string prefs = Path.GetTempFileName();
+
+    public World()
+    {
+        Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "players.txt"));
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Server.Start(port);
+        Url = "http://127.0.0.1:" + port;
+        File.WriteAllText(prefs, "{}");
+        Joystick.Hold(0, 0);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Host.Start(prefs);
+        PointAtServer();
+    }
+
+    /// <summary>Runs the game for that long in frames of the host's length.</summary>
+    public void Run(float seconds)
+    {
+        for (float t = 0; t < seconds; t += Host.FrameLength)
+        {
+            Engine.Frame(Host.FrameLength);
+            PointAtServer();
+        }
+    }
+
+    /// <summary>A reloaded scene names the default server again; point it back at this one.</summary>
+    void PointAtServer()
+    {
+        foreach (Servers servers in Engine.SceneObjects().Select(g => g.GetComponent<Servers>()).Where(s => s != null))
+            servers.server = Url;
+    }
+
+    public string Do(string command) => Host.Execute(command);
+
+    public string Show(string name = null) => Host.Show(name);
+
+    public string Get(string name, string field) => Host.Get(name, field);
+
+    public GameServer.PlayerRecord Player(string name) => Server.Players.First(p => p.Name == name);
+
+    public void Login(string name)
+    {
+        Do("type NameField " + name);
+        Do("call Launcher Launcher.Login");
+        Run(2.5f);
+    }
+
+    public string Post(string route, string form)
+    {
+        var content = new StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+        return client.PostAsync(Url + "/game/" + route, content).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    public void Dispose()
+    {
+        Server.Dispose();
+        File.Delete(prefs);
+    }
+}
