@@ -17,7 +17,7 @@ public sealed class World : IDisposable
     static readonly HttpClient client = new HttpClient();
     readonly string prefs = Path.GetTempFileName();
 
-    public World()
+    public World(string savedPrefs = "{}")
     {
         Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "players.txt"));
         var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -26,7 +26,7 @@ public sealed class World : IDisposable
         probe.Stop();
         Server.Start(port);
         Url = "http://127.0.0.1:" + port;
-        File.WriteAllText(prefs, "{}");
+        File.WriteAllText(prefs, savedPrefs);
         Joystick.Hold(0, 0);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Host.Start(prefs);
@@ -70,6 +70,10 @@ public sealed class World : IDisposable
         var content = new StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
         return client.PostAsync(Url + "/game/" + route, content).Result.Content.ReadAsStringAsync().Result;
     }
+
+    public bool Has(string name) => Engine.SceneObjects().Any(g => g.activeInHierarchy && (g.name == name || g.name == name + "(Clone)"));
+
+    public T Find<T>(string name) => Host.Find(name).GetComponent<T>();
 
     public void Dispose()
     {
