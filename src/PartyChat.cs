@@ -36,6 +36,8 @@ public class PartyChat : MonoBehaviour
 
     void Update()
     {
+        ID = playerData.Party;
+
         timer += Time.deltaTime;
 
         syncTimer += Time.deltaTime;

@@ -132,6 +132,7 @@ public sealed class GameServer : IDisposable
         context.Response.StatusCode = reply == null ? 404 : 200;
         byte[] bytes = Encoding.UTF8.GetBytes(reply ?? "Not Found");
         context.Response.ContentType = "text/plain; charset=utf-8";
+        context.Response.ContentLength64 = bytes.Length;
         context.Response.OutputStream.Write(bytes, 0, bytes.Length);
         context.Response.Close();
     }

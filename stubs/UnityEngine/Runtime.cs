@@ -201,6 +201,8 @@ namespace UnityEngine
             try
             {
                 using var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form.fields) };
+                // a new connection each time: a kept-alive one stalls on delayed acknowledgements
+                request.Headers.ConnectionClose = true;
                 using HttpResponseMessage response = client.Send(request);
                 using var reader = new StreamReader(response.Content.ReadAsStream());
                 text = reader.ReadToEnd();
