@@ -63,6 +63,7 @@ public static class Host
         PlayerPrefs.UseFile(prefsFile);
         Assembly.Load("Game");
         Engine.LoadScene("Main");
+        Engine.Frame(0);
     }
 
     /// <summary>Runs every command but wait and quit; gives what it prints.</summary>

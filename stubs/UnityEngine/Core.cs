@@ -106,6 +106,7 @@ namespace UnityEngine
         {
             if (type == null) throw new ArgumentNullException(nameof(type));
             Component c = (Component)Activator.CreateInstance(type, true);
+            Engine.SerializedDefaults(c);
             c.Attach(this);
             components.Add(c);
             Engine.Register(c);

@@ -402,6 +402,17 @@ namespace UnityEngine
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized) yield return f;
         }
 
+        /// <summary>As the engine's serializer does, a serialized string starts empty and a serialized array starts with no elements.</summary>
+        internal static void SerializedDefaults(Component c)
+        {
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
+            {
+                if (f.GetValue(c) != null) continue;
+                if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+            }
+        }
+
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             foreach (FieldInfo f in SerializedFields(from.GetType()))
