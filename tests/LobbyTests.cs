@@ -140,15 +140,15 @@ public class LobbyTests
     public void JoinQueuesAndCountsAndOutLeaves()
     {
         using var world = new World();
-        world.Login("Lee");
+        world.Login("Nia");
         world.Run(1f);
         world.Do("call Play Play.Join");
         world.Run(2.5f);
-        Assert.NotEqual("null", world.Player("Lee").SID);
+        Assert.NotEqual("null", world.Player("Nia").SID);
         Assert.Equal("WaitUI\n  PlayersCount [1/2]\n", world.Show("WaitUI"));
         world.Do("call Play Play.Out");
         world.Run(1.5f);
-        Assert.Equal("null", world.Player("Lee").SID);
+        Assert.Equal("null", world.Player("Nia").SID);
         Assert.False(world.Has("WaitUI"));
     }
 
