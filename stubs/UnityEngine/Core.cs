@@ -40,12 +40,6 @@ namespace UnityEngine
             return clone.GetComponent(original.GetType()) as T;
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            GameObject source = original as GameObject ?? (original as Component).gameObject;
-            return Instantiate(original, source.transform.position, source.transform.rotation);
-        }
-
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
 
         public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
@@ -59,8 +53,6 @@ namespace UnityEngine
         string tagName = "Untagged";
 
         public Transform transform { get; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
 
@@ -77,8 +69,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
 
         public string tag { get => tagName; set => tagName = value; }
-
-        public bool CompareTag(string t) => tagName == t;
 
         public bool activeSelf => activeFlag;
 
@@ -166,8 +156,6 @@ namespace UnityEngine
             get => m_Enabled;
             set { if (m_Enabled == value) return; m_Enabled = value; Engine.Refresh(gameObject); }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -193,7 +181,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -210,10 +198,6 @@ namespace UnityEngine
         public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
-
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -248,10 +232,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-
-        public Vector3 forward => rotation * Vector3.forward;
-
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -272,8 +252,6 @@ namespace UnityEngine
         }
 
         public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
-
-        public void Rotate(Vector3 euler) => Rotate(euler.x, euler.y, euler.z);
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {

@@ -76,11 +76,8 @@ namespace UnityEngine
         public static float volume = 1f;
     }
 
-    public class AudioClip : Object { }
-
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
@@ -163,7 +160,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             if (typeof(T) == typeof(Sprite)) return (T)Get("sprite:" + path, () => new Sprite { name = path });
-            if (typeof(T) == typeof(AudioClip)) return (T)Get("clip:" + path, () => new AudioClip { name = path });
             return Load(path) as T;
         }
 
