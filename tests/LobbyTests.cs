@@ -78,22 +78,30 @@ public class LobbyTests
     }
 
     [Fact]
-    public void PartyChatShowsOnlyNewMessagesWithSenderAvatarAndVipAndSendsTyped()
+    public void EachChatSendsWhatIsTypedInItsOwnFieldAndShowsNewRowsWithSenderAvatarAndVip()
     {
         using var world = new World();
         world.Login("Ace");
         world.Post("OutGame/Chat/Send.php", "ID=p1&Sender=Nia&Messege=hello&PlayCharacter=YoRHa&VIP=2");
         world.Run(1.5f);
-        world.Do("type MessegeField");
+        world.Do("type PartyMessegeField");
         world.Do("call PartyChat PartyChat.Send");
         world.Run(0.5f);
         Assert.Single(world.Server.Rooms["p1"]);
-        world.Do("type MessegeField hi all");
-        world.Do("call PartyChat PartyChat.Send");
+        foreach (string chat in new[] { "Party", "Friends", "Server" })
+        {
+            world.Do("type " + chat + "MessegeField hi " + chat);
+            world.Do("call " + chat + "Chat " + chat + "Chat.Send");
+        }
         world.Run(2f);
+        Assert.Equal("Sender:Ace,Messege:hi Party,PlayCharacter:Luffy,VIP:1", world.Server.Rooms["p1"][1]);
+        Assert.Equal("Sender:Ace,Messege:hi Friends,PlayCharacter:Luffy,VIP:1", world.Server.Rooms["friends"].Single());
+        Assert.Equal("Sender:Ace,Messege:hi Server,PlayCharacter:Luffy,VIP:1", world.Server.Rooms["null"].Single());
         string shown = world.Show("PartyChat");
         Assert.Contains("OtherMessege(Clone)\n      Text [hello : Nia]\n      Avatar <Characters/YoRHa/YoRHa>\n      VIP", shown);
-        Assert.Contains("MyMessege(Clone)\n      Text [Ace : hi all]\n      Avatar <Characters/Luffy/Luffy>\n      VIP\n  MessegeField {}", shown);
+        Assert.Contains("MyMessege(Clone)\n      Text [Ace : hi Party]\n      Avatar <Characters/Luffy/Luffy>\n      VIP\n  PartyMessegeField {}", shown);
+        Assert.Contains("Text [Ace : hi Friends]", world.Show("FriendsChat"));
+        Assert.Contains("ServerMyMessege(Clone)\n      Text [Ace : hi Server]", world.Show("ServerChat"));
         world.Run(6f);
         Assert.Equal(2, world.Show("PartyChat").Split('\n').Count(l => l.Contains("Messege(Clone)")));
     }
