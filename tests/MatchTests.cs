@@ -175,7 +175,6 @@ public class MatchTests
         kai.Busy = true;
         world.Run(0.1f);
         Assert.True(world.Has("RespownButton"));
-        world.Do("call RespownButton PlayerUI.Respawn");
         world.Do("call InGame PlayerUI.Respawn");
         world.Run(0.1f);
         Assert.False(kai.Busy);

@@ -41,8 +41,11 @@ public class StartTests
     public void AnEmptyNameDoesNothingAndAnUnknownNameComesBackToTheLauncher()
     {
         using var world = new World();
-        world.Login("");
+        world.Do("call Launcher Launcher.Login");
         Assert.Equal("Launching", world.Get("GameController", "GameController.state"));
+        Assert.Equal("null", world.Get("GameController", "PlayerData.Name"));
+        world.Run(2.5f);
+        Assert.True(world.Has("Launcher"));
         world.Login("Nobody");
         world.Run(0.5f);
         Assert.True(world.Has("Launcher"));
@@ -100,6 +103,7 @@ public class StartTests
     {
         using var world = new World();
         world.Login("Kai");
+        Assert.Single(world.Show("NoticesP").Split('\n'), l => l.Contains("UpLevelNotice"));
         Assert.Contains("UpLevelNotice(Clone)\n    Text [Level Up]", world.Show("NoticesP"));
         Assert.Equal(3, world.Player("Kai").Lvl);
         world.Run(2f);

@@ -50,7 +50,13 @@ public sealed class World : IDisposable
             servers.server = Url;
     }
 
-    public string Do(string command) => Host.Execute(command);
+    /// <summary>Runs a host command; a command that the host can't carry out fails the test.</summary>
+    public string Do(string command)
+    {
+        string answer = Host.Execute(command);
+        Assert.False(answer.StartsWith("command failed") || answer.StartsWith("unknown command"), command + ": " + answer);
+        return answer;
+    }
 
     public string Show(string name = null) => Host.Show(name);
 

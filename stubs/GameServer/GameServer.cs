@@ -1,4 +1,4 @@
-// Stand-in for the game's HTTP server (see shared/ENDPOINTS.md): in memory, seeded from
+// Stand-in for the game's HTTP server (the endpoints that the scripts in src/ call): in memory, seeded from
 // players.txt, bound to 127.0.0.1 only. It routes on the part of the path after "/game/", reads
 // form-urlencoded fields and ignores serverPassword. Every reply is computed from the request and
 // the state: players, chat rooms, achievements, queue and match sessions.

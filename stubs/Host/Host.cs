@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player: loads scene Main, runs frames paced to the clock and
-// takes typed commands on standard input (see shared/DESIGN.md). The tests use the same commands.
+// takes typed commands on standard input (listed in README.md). The tests use the same commands.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;

@@ -54,8 +54,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public GameObject(string name) : this(name, false) { }
-
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -69,8 +67,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
 
         public string tag { get => tagName; set => tagName = value; }
-
-        public bool activeSelf => activeFlag;
 
         public bool activeInHierarchy => activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -141,8 +137,6 @@ namespace UnityEngine
         public string tag { get => owner.tag; set => owner.tag = value; }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-
-        public Component GetComponent(Type type) => owner.GetComponent(type);
 
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
     }
@@ -272,9 +266,5 @@ namespace UnityEngine
     public class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class SpaceAttribute : Attribute
-    {
-        public SpaceAttribute() { }
-        public SpaceAttribute(float height) { }
-    }
+    public class SpaceAttribute : Attribute { }
 }

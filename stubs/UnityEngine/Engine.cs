@@ -98,8 +98,7 @@ namespace UnityEngine
             try
             {
                 object[] callArgs = m.GetParameters().Length == args.Length ? args : new object[m.GetParameters().Length];
-                object result = m.Invoke(mb, callArgs);
-                if (result is IEnumerator routine && m.ReturnType == typeof(IEnumerator)) StartCoroutine(mb, routine);
+                m.Invoke(mb, callArgs);
             }
             catch (TargetInvocationException e) { Report(e.InnerException); }
             catch (Exception e) { Report(e); }
@@ -176,7 +175,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _: return Time.time >= c.resumeTime;
                 case WWW www: return www.isDone;
-                case Coroutine other: return other.done;
                 default: return true;
             }
         }
@@ -226,7 +224,6 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 if (mb.onEnabled) { mb.onEnabled = false; Send(mb, "OnDisable"); }
-                if (mb.awoken) Send(mb, "OnDestroy");
                 mb.StopAllCoroutines();
                 behaviours.Remove(mb);
             }
