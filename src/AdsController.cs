@@ -173,6 +173,7 @@ public class AdsController : MonoBehaviour
 
         if (!www.text.Contains("done"))
         {
+            yield return new WaitForSeconds(1);
             StartCoroutine(GetRewardAds());
         }
         else if (www.text.Contains("done"))

@@ -252,6 +252,7 @@ public class CharacterInfo : MonoBehaviour
         else
         {
             print(www.error);
+            yield return new WaitForSeconds(1);
             StartCoroutine(GetData());
         }
     }
@@ -335,7 +336,6 @@ public class CharacterInfo : MonoBehaviour
         GC.Click.Play();
         if (checkUpSkill == true)
         {
-            checkUpSkill = false;
             if (CurrentSKill == "S0" && S0 < 10)
             {
                 if (S0 < 6)
@@ -393,6 +393,7 @@ public class CharacterInfo : MonoBehaviour
 
     IEnumerator UPGRADESKILLS()
     {
+        checkUpSkill = false;
         WWWForm form = new WWWForm();
 
         form.AddField("serverPassword", "****");

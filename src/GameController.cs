@@ -62,6 +62,7 @@ public class GameController : MonoBehaviour
 
     void Awake()
     {
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         Time.timeScale = 1;
 
         playerData = GetComponent<PlayerData>();
@@ -71,7 +72,7 @@ public class GameController : MonoBehaviour
         {
             PlayerPrefs.SetString("Language", "US");
         }
-        if (PlayerPrefs.GetString("Volume").Length > 1)
+        if (PlayerPrefs.GetString("Volume").Length > 0)
         {
             AudioListener.volume = float.Parse(PlayerPrefs.GetString("Volume"));
         }
@@ -223,6 +224,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
+            yield return new WaitForSeconds(1);
             StartCoroutine(ChangeState());
         }
     }

@@ -59,6 +59,8 @@ public class GokuBlackRose : MonoBehaviour
         {
             StopAllCoroutines();
             player.Busy = false;
+            Freezing = false;
+            LookAtTarget = false;
             player.playerUI.RespawnBool = false;
         }
 

@@ -63,6 +63,8 @@ public class Luffy : MonoBehaviour
             {
                 StopAllCoroutines();
                 player.Busy = false;
+                Freezing = false;
+                LookAtTarget = false;
                 player.playerUI.RespawnBool = false;
             }
         }
@@ -467,8 +469,7 @@ public class Luffy : MonoBehaviour
         yield return new WaitForSeconds(5f);
         if (player != null)
         {
-            // These hits are computed from S2's base value, not S3's.
-            Damage = skills.S2 + Random.Range(1, skills.S2 / 4) - player.otherPlayer.DEF;
+            Damage = skills.S3 + Random.Range(1, skills.S3 / 4) - player.otherPlayer.DEF;
             if (Damage <= 0)
             {
                 Damage = Random.Range(0, 8000);
@@ -480,7 +481,7 @@ public class Luffy : MonoBehaviour
         yield return new WaitForSeconds(1f);
         if (player != null)
         {
-            Damage = skills.S2 + Random.Range(1, skills.S2 / 3) - player.otherPlayer.DEF;
+            Damage = skills.S3 + Random.Range(1, skills.S3 / 3) - player.otherPlayer.DEF;
             if (Damage <= 0)
             {
                 Damage = Random.Range(0, 8000);
@@ -492,7 +493,7 @@ public class Luffy : MonoBehaviour
         yield return new WaitForSeconds(1f);
         if (player != null)
         {
-            Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - player.otherPlayer.DEF;
+            Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - player.otherPlayer.DEF;
             if (Damage <= 0)
             {
                 Damage = Random.Range(0, 8000);
@@ -504,7 +505,7 @@ public class Luffy : MonoBehaviour
         yield return new WaitForSeconds(1f);
         if (player != null)
         {
-            Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - player.otherPlayer.DEF;
+            Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - player.otherPlayer.DEF;
             if (Damage <= 0)
             {
                 Damage = Random.Range(0, 8000);
@@ -516,7 +517,7 @@ public class Luffy : MonoBehaviour
         yield return new WaitForSeconds(1f);
         if (player != null)
         {
-            Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - player.otherPlayer.DEF;
+            Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - player.otherPlayer.DEF;
             if (Damage <= 0)
             {
                 Damage = Random.Range(0, 8000);
@@ -528,7 +529,7 @@ public class Luffy : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         if (player != null)
         {
-            Damage = skills.S2 + Random.Range(1, skills.S2) - player.otherPlayer.DEF;
+            Damage = skills.S3 + Random.Range(1, skills.S3) - player.otherPlayer.DEF;
             if (Damage <= 0)
             {
                 Damage = Random.Range(0, 8000);

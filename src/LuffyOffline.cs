@@ -193,7 +193,7 @@ public class LuffyOffline : MonoBehaviour
     }
 
     /// <summary>
-    /// Six hits, starting after a 5 s wind-up. All of them are computed from skills.S2.
+    /// Six hits, starting after a 5 s wind-up. All of them are computed from skills.S3.
     /// </summary>
     IEnumerator S3()
     {
@@ -203,37 +203,37 @@ public class LuffyOffline : MonoBehaviour
         Effectobj.GetComponent<Target>().target = player.Target;
 
         yield return new WaitForSeconds(5f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 4) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 4) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 3) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 3) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(0.5f);
-        Damage = skills.S2 + Random.Range(1, skills.S2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();

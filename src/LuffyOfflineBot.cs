@@ -210,7 +210,7 @@ public class LuffyOfflineBot : MonoBehaviour
 
     /// <summary>
     /// Six hits over roughly 10 s. The 5 s wind-up comes first, and every hit is computed from
-    /// skills.S2.
+    /// skills.S3.
     /// </summary>
     IEnumerator S3()
     {
@@ -220,37 +220,37 @@ public class LuffyOfflineBot : MonoBehaviour
         Effectobj.GetComponent<Target>().target = bot.Target;
 
         yield return new WaitForSeconds(5f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 4) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 4) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 3) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 3) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(1f);
-        Damage = skills.S2 + Random.Range(1, skills.S2 / 2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3 / 2) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();
 
         yield return new WaitForSeconds(0.5f);
-        Damage = skills.S2 + Random.Range(1, skills.S2) - playerData.DEF;
+        Damage = skills.S3 + Random.Range(1, skills.S3) - playerData.DEF;
         if (Damage <= 0)
             Damage = Random.Range(0, 8000);
         MinusHP();

@@ -54,7 +54,7 @@ public class MessegeInfo : MonoBehaviour
 
                 for(int i = 0; i <= allMsg.Length - 1; i ++)
                 {
-                    if(allMsg[i].GetComponent<MessegeInfo>().Messege == Messege && allMsg[i].GetComponent<MessegeInfo>().Sender == Sender && allMsg[i].GetComponent<MessegeInfo>().i != this.i)
+                    if(allMsg[i].GetComponent<MessegeInfo>() != null && allMsg[i].GetComponent<MessegeInfo>().Messege == Messege && allMsg[i].GetComponent<MessegeInfo>().Sender == Sender && allMsg[i].GetComponent<MessegeInfo>().i > this.i)
                     {
                         Destroy(this.gameObject);
                     }

@@ -62,7 +62,7 @@ public class OfflineMode : MonoBehaviour
 
     private void Difficulty()
     {
-        CurrentPlace = 0;
+        CurrentDifficulty = 0;
         difficulty[0] = "Easy";
         difficulty[1] = "Medium";
         difficulty[2] = "Hard";

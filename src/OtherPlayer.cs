@@ -267,6 +267,7 @@ public class OtherPlayer : MonoBehaviour
 		}
 		else if (State == "Dead")
 		{
+			IsDeaded = true;
 			StartCoroutine(DestroyMe());
 		}
 	}

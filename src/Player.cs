@@ -76,10 +76,8 @@ public class Player : MonoBehaviour {
                 print("done 1");
             }
         }
-        // Calling an iterator method without StartCoroutine runs none of its body, so this line
-        // never plays the death sequence.
-        if(HP <= 0) {
-			Dead();
+        if(HP <= 0 && !IsDead) {
+			StartCoroutine(Dead());
 		}
 		if(LookAtTarget) {
 			var lookPos = Target.transform.position - transform.position;
@@ -131,9 +129,8 @@ public class Player : MonoBehaviour {
         S2 = float.Parse (GC.bring (serverData.list [i], "S2:"));
         S3 = float.Parse (GC.bring (serverData.list [i], "S3:"));
         State = GC.bring (serverData.list [i], "State:");
-        // Data runs on every FixedUpdate, so a "Dead" state starts a new Dead coroutine on each
-        // step until this component is destroyed.
-        if(State == "Dead") {
+        // Data runs on every FixedUpdate; Dead sets IsDead at once, so the death sequence starts once.
+        if(State == "Dead" && !IsDead) {
             StartCoroutine(Dead());
         }
     }

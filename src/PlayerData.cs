@@ -51,6 +51,7 @@ public class PlayerData : MonoBehaviour
 	public Servers servers;
 
 	private bool HackBool;
+	private bool FirstLoginBool;
 
 	private void Start()
 	{
@@ -184,7 +185,8 @@ public class PlayerData : MonoBehaviour
 				}
 			}
 
-			if (GC.bring(www.text, "FirstLogin:") == "YES"){
+			if (GC.bring(www.text, "FirstLogin:") == "YES" && !FirstLoginBool){
+					FirstLoginBool = true;
 					StartCoroutine(ChangeFirstLogin());
 				}
 		}
@@ -208,7 +210,7 @@ public class PlayerData : MonoBehaviour
 		yield return www;
 		if (www.error != null)
 		{
-			StartCoroutine(ChangeState());
+			changedState = false;
 			print(www.error);
 		}
 		else
@@ -233,6 +235,7 @@ public class PlayerData : MonoBehaviour
 		else
 		{
 			print(www.error);
+			yield return new WaitForSeconds(1);
 			StartCoroutine(ChangeFirstLogin());
 		}
 	}
@@ -253,6 +256,7 @@ public class PlayerData : MonoBehaviour
 		else
 		{
 		print(www.error);
+		yield return new WaitForSeconds(1);
 		StartCoroutine(Hack());
 		}
 	}

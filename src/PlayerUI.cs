@@ -444,6 +444,7 @@ public class PlayerUI : MonoBehaviour
         print(www.text);
         if (!www.text.Contains("done"))
         {
+            yield return new WaitForSeconds(1);
             StartCoroutine(Reward());
         }
     }
@@ -468,6 +469,7 @@ public class PlayerUI : MonoBehaviour
         yield return www;
         if (!www.text.Contains("done"))
         {
+            yield return new WaitForSeconds(1);
             StartCoroutine(PLUSHP());
         } else
         {

@@ -347,6 +347,7 @@ public class PlayerUIOffline : MonoBehaviour
         yield return www;
         if (!www.text.Contains("done"))
         {
+            yield return new WaitForSeconds(1);
             StartCoroutine(Reward());
         }
         print(www.text);

@@ -52,12 +52,14 @@ public class RoronoaZoro : MonoBehaviour
         {
             S0Bool = true;
         }
-        // A respawn cancels any skill in progress and frees the player. It does not raise IsDone,
-        // so camera and animation are not reset here.
+        // A respawn cancels any skill in progress and frees the player, who no longer faces the
+        // target or stands frozen. It does not raise IsDone, so camera and animation are not reset here.
         if (player != null && player.playerUI.RespawnBool)
         {
             StopAllCoroutines();
             player.Busy = false;
+            Freezing = false;
+            LookAtTarget = false;
             player.playerUI.RespawnBool = false;
         }
         // The string "null" marks an empty request slot. The request is copied and the slot
@@ -445,6 +447,10 @@ public class RoronoaZoro : MonoBehaviour
             }
             skills.Damage = Damage;
             skills.StartCoroutine("MinusHP");
+        }
+        if (player != null)
+        {
+            player.Doing = "Idle";
         }
         yield return new WaitForSeconds(0.5f);
         IsDone = true;

@@ -99,6 +99,7 @@ public class Skills : MonoBehaviour
             {
                 player.playerUI.RespownButton.SetActive(true);
             }
+            yield return new WaitForSeconds(1);
             StartCoroutine(MinusHP());
         }
     }

@@ -67,6 +67,7 @@ public class YoRHa : MonoBehaviour
             {
                 StopAllCoroutines();
                 player.Busy = false;
+                LookAtTarget = false;
                 player.playerUI.RespawnBool = false;
             }
         }

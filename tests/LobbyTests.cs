@@ -33,6 +33,14 @@ public class LobbyTests
         Assert.Equal(5000 - 696 - 2800, world.Player("Ace").Crystal);
         Assert.Equal(90000 - 13192, world.Player("Ace").Gold);
         Assert.Contains("S2Text [7/10]", world.Show("CharacterInfo"));
+
+        world.Player("Ace").Characters["Luffy"].S[0] = 10;
+        world.Do("call CharacterInfo CharacterInfo.Set");
+        world.Run(0.1f);
+        world.Do("call CharacterInfo CharacterInfo.Up_S0");
+        world.Do("call CharacterInfo CharacterInfo.Up_S3");
+        world.Run(0.1f);
+        Assert.Equal(new[] { 10, 2, 7, 2 }, world.Player("Ace").Characters["Luffy"].S);
     }
 
     [Fact]
@@ -114,9 +122,16 @@ public class LobbyTests
         world.Post("OutGame/Chat/Send.php", "ID=p1&Sender=Nia&Messege=one&PlayCharacter=YoRHa&VIP=0");
         world.Post("OutGame/Chat/Send.php", "ID=p1&Sender=Nia&Messege=two&PlayCharacter=YoRHa&VIP=0");
         world.Post("OutGame/Chat/Send.php", "ID=friends&Sender=Kai&Messege=three&PlayCharacter=GokuBlackRose&VIP=4");
+        world.Post("OutGame/Chat/Send.php", "ID=null&Sender=Kai&Messege=all&PlayCharacter=GokuBlackRose&VIP=4");
+        world.Post("OutGame/Chat/Send.php", "ID=p1&Sender=Nia&Messege=two&PlayCharacter=YoRHa&VIP=0");
+        System.IO.TextWriter console = System.Console.Out;
+        var printed = new System.IO.StringWriter();
+        System.Console.SetOut(printed);
         world.Run(8f);
+        System.Console.SetOut(console);
+        Assert.DoesNotContain("Exception", printed.ToString());
         Assert.Contains("Text [three : Kai]", world.Show("FriendsChat"));
-        Assert.Contains("Text [two : Nia]", world.Show("PartyChat"));
+        Assert.Single(world.Show("PartyChat").Split('\n'), l => l.Contains("Text [two : Nia]"));
     }
 
     [Fact]
@@ -195,8 +210,13 @@ public class LobbyTests
     {
         using var world = new World();
         world.Login("Nia");
+        world.Break("Sys/GetRewardAds.php");
         world.Do("call GameController AdsController.RewardAds");
-        world.Run(0.1f);
+        world.Run(3f);
+        Assert.InRange(world.Requests["Sys/GetRewardAds.php"], 2, 5);
+        Assert.False(world.Has("RewardUI"));
+        world.Break();
+        world.Run(1.5f);
         Assert.Equal("RewardUI\n  CrystalReward [+20]\n  GoldReward [+500]\n", world.Show("RewardUI"));
         Assert.Equal(320, world.Player("Nia").Crystal);
         Assert.Equal(2500, world.Player("Nia").Gold);

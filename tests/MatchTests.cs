@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -50,13 +51,18 @@ public class MatchTests
     [Fact]
     public void TheJoystickWalksAndADragTurnsAndRestCameraPutsItBack()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         using var world = new World();
-        EnterMatch(world, "Kai", "Lee");
+        GameServer.Session session = EnterMatch(world, "Kai", "Lee");
         Transform hero = Host.Find("Kai").transform;
         Vector3 start = hero.position;
         world.Do("stick 0 1");
         world.Run(1f);
         Assert.InRange(hero.position.z - start.z, 0.8f, 1.2f);
+        Assert.InRange(Member(session, "Kai").pz, hero.position.z - 0.25f, hero.position.z + 0.25f);
+        Member(session, "Lee").px = 2.5f;
+        world.Run(0.5f);
+        Assert.InRange(Host.Find("Lee").transform.position.x, 2.4f, 2.6f);
         Assert.Equal("RunForward", world.Get("Kai", "Animator.state"));
         Assert.True(world.Has("Run"));
         world.Do("stick 0 0");
@@ -85,13 +91,25 @@ public class MatchTests
         GameServer.Session session = EnterMatch(world, name, "Lee");
         GameServer.Member lee = Member(session, "Lee");
         world.Run(5f);
+        Player hero = Host.Find(name).GetComponent<Player>();
         foreach (string move in new[] { "S0", "S1", "S2", "S3" })
         {
-            lee.HP = 1000000;
+            var stat = typeof(Skills).GetField(move);
+            object own = stat.GetValue(hero.skills);
+            stat.SetValue(hero.skills, 100000f);
+            lee.HP = 10000000;
             world.Do("call InGame PlayerUI." + move);
             world.Run(16f);
-            Assert.True(lee.HP < 1000000, move + " of " + name + " did no damage");
+            Assert.True(lee.HP < 10000000 - 90000, move + " of " + name + " did not hit with its own stat");
+            stat.SetValue(hero.skills, own);
         }
+        world.Do("call InGame PlayerUI.S0");
+        world.Run(0.5f);
+        world.Do("call InGame PlayerUI.Respawn");
+        world.Run(0.2f);
+        Assert.False(hero.Busy);
+        Assert.False(hero.LookAtTarget);
+        Assert.True(hero.anim.applyRootMotion);
     }
 
     [Fact]
@@ -101,7 +119,12 @@ public class MatchTests
         GameServer.Session session = EnterMatch(world, "Kai", "Lee");
         world.Run(5f);
         Member(session, "Lee").HP = 100;
+        world.Break("InGame/MinusHP.php");
         world.Do("call InGame PlayerUI.S0");
+        world.Run(3f);
+        Assert.InRange(world.Requests["InGame/MinusHP.php"], 3, 15);
+        Assert.Equal("Alive", Member(session, "Lee").State);
+        world.Break();
         world.Run(5f);
         Assert.Equal("Dead", Member(session, "Lee").State);
         Assert.Equal(1, Member(session, "Kai").Kills);
@@ -118,7 +141,13 @@ public class MatchTests
     {
         using var world = new World();
         GameServer.Session session = EnterMatch(world, "Kai", "Lee");
+        Player kai = Host.Find("Kai").GetComponent<Player>();
         world.Post("InGame/MinusHP.php", "SID=" + session.SID + "&Name=Lee&Target=Kai&ATK=60000");
+        world.Run(0.2f);
+        Assert.Equal("Dead", kai.anim.state);
+        kai.anim.state = "Fallen";
+        world.Run(0.2f);
+        Assert.Equal("Fallen", kai.anim.state);
         world.Run(2f);
         Assert.Contains("Rank [2]", world.Show("GameOverUI"));
         Assert.Equal(3, world.Player("Kai").Loss);

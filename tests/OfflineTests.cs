@@ -76,13 +76,19 @@ public class OfflineTests
         using var world = new World();
         PlayerUIOffline ui = PlayOffline(world, name, 0);
         Approach(world);
+        SkillsOffline skills = ui.player.GetComponent<SkillsOffline>();
         foreach (string move in new[] { "S0", "S1", "S2", "S3" })
         {
+            var stat = typeof(SkillsOffline).GetField(move);
+            object own = stat.GetValue(skills);
+            stat.SetValue(skills, 100000f);
             ui.HP = 1e9f;
+            foreach (SkillsOffline bot in Bots()) bot.HP = 1e7f;
             float before = Bots().Sum(b => b.HP);
             world.Do("call UI PlayerUIOffline." + move);
             world.Run(15f);
-            Assert.True(Bots().Sum(b => b.HP) < before, move + " of " + name + " hurt no bot");
+            Assert.True(Bots().Sum(b => b.HP) < before - 90000, move + " of " + name + " did not hit with its own stat");
+            stat.SetValue(skills, own);
         }
     }
 
@@ -133,9 +139,14 @@ public class OfflineTests
     {
         using var world = new World();
         PlayerUIOffline ui = PlayOffline(world, "Nia", 0);
+        world.Break("InGame/Reward.php");
         ui.Killed = 3;
         ui.HP = 0;
-        world.Run(0.5f);
+        world.Run(3f);
+        Assert.InRange(world.Requests["InGame/Reward.php"], 2, 5);
+        Assert.Equal(3, world.Player("Nia").Loss);
+        world.Break();
+        world.Run(1.5f);
         Assert.True(ui.player == null);
         Assert.Contains("GameOverUI\n    Killed [3]", world.Show("UI"));
         Assert.Equal(4, world.Player("Nia").Loss);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -23,8 +24,16 @@ public class StartTests
     [Fact]
     public void LoginLoadsThePlayerAndOpensTheLobby()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         using var world = new World();
+        world.Player("Ace").EXP = 1500.5f;
+        world.Break("OutGame/LoginSystem/Player/State.php");
         world.Login("Ace");
+        world.Run(2.5f);
+        Assert.InRange(world.Requests["OutGame/LoginSystem/Player/State.php"], 5, 12);
+        Assert.False(world.Has("OutGame"));
+        world.Break();
+        world.Run(1.5f);
         Assert.True(world.Has("OutGame"));
         Assert.False(world.Has("Launcher"));
         Assert.False(world.Has("LoadingScreen"));
@@ -34,6 +43,7 @@ public class StartTests
         Assert.Equal(2864f, data.ATK);
         Assert.Equal(1, data.VIP);
         Assert.Equal(4000f, data.AllExp);
+        Assert.Equal(1500.5f, data.EXP);
         Assert.Equal("Ace", PlayerPrefs.GetString("Name"));
     }
 
@@ -66,7 +76,13 @@ public class StartTests
     public void FirstLoginGivesYoRHaAndTheRewardPanelCloses()
     {
         using var world = new World();
+        world.Break("OutGame/LoginSystem/Player/FirstLogin.php");
         world.Login("Zed");
+        world.Run(2f);
+        Assert.InRange(world.Requests["OutGame/LoginSystem/Player/FirstLogin.php"], 2, 5);
+        Assert.False(world.Has("LoginRewardCharacterUI"));
+        world.Break();
+        world.Run(1.5f);
         Assert.Contains("Name [YoRHa]", world.Show("LoginRewardCharacterUI"));
         Assert.Equal("NO", world.Player("Zed").FirstLogin);
         Assert.True(world.Player("Zed").Characters.ContainsKey("YoRHa"));
@@ -90,8 +106,13 @@ public class StartTests
     public void CurrencyOverTheLimitIsReportedAndLogsOut()
     {
         using var world = new World();
+        world.Break("Sys/Hack.php");
         world.Login("Rich");
-        world.Run(0.5f);
+        world.Run(2f);
+        Assert.InRange(world.Requests["Sys/Hack.php"], 2, 5);
+        Assert.True(world.Has("OutGame"));
+        world.Break();
+        world.Run(1.5f);
         Assert.True(world.Player("Rich").Cheating);
         Assert.Equal(1299999, world.Player("Rich").Gold);
         Assert.True(world.Has("Launcher"));
@@ -116,7 +137,13 @@ public class StartTests
     {
         using var world = new World();
         world.Login("Ace");
+        world.Break("Sys/Player/State.php");
         world.Do("pause");
+        world.Run(3f);
+        Assert.InRange(world.Requests["Sys/Player/State.php"], 2, 5);
+        Assert.StartsWith("Online", world.Player("Ace").State);
+        world.Break();
+        world.Run(1.5f);
         Assert.Equal("Offline", world.Player("Ace").State);
         world.Run(1.5f);
         Assert.False(world.Has("AlertOtherLoggedScreen"));
