@@ -230,7 +230,7 @@ public class GokuBlackRose : MonoBehaviour
             S0Bool = false;
             Freezing = true;
             GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S0");
-            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
             Effectobj.transform.SetParent(transform, false);
             Effectobj.GetComponent<Target>().target = Target;
 
@@ -317,7 +317,7 @@ public class GokuBlackRose : MonoBehaviour
     IEnumerator S1()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S1/S1");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = Target;
 
@@ -343,7 +343,7 @@ public class GokuBlackRose : MonoBehaviour
     IEnumerator S2()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S2");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = Target;
 
@@ -400,7 +400,7 @@ public class GokuBlackRose : MonoBehaviour
     IEnumerator S3()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S3/S3");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = Target;
 

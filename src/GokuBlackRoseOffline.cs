@@ -85,7 +85,7 @@ public class GokuBlackRoseOffline : MonoBehaviour {
     IEnumerator S0()
     {
             GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S0");
-            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
             Effectobj.transform.SetParent(transform, false);
             Effectobj.GetComponent<Target>().target = player.Target;
             yield return new WaitForSeconds(0.7f);
@@ -122,7 +122,7 @@ public class GokuBlackRoseOffline : MonoBehaviour {
     IEnumerator S1()
     {
             GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S1/S1");
-            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
             Effectobj.transform.SetParent(transform, false);
             Effectobj.GetComponent<Target>().target = player.Target;
 
@@ -138,7 +138,7 @@ public class GokuBlackRoseOffline : MonoBehaviour {
     IEnumerator S2()
     {
             GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S2");
-            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
             Effectobj.transform.SetParent(transform, false);
             Effectobj.GetComponent<Target>().target = player.Target;
 
@@ -177,7 +177,7 @@ public class GokuBlackRoseOffline : MonoBehaviour {
     IEnumerator S3()
     {
             GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S3/S3");
-            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
             Effectobj.transform.SetParent(transform, false);
             Effectobj.GetComponent<Target>().target = player.Target;
 
@@ -205,7 +205,7 @@ public class GokuBlackRoseOffline : MonoBehaviour {
         {
             player.bot.GetComponent<SkillsOffline>().HP -= Damage;
             GameObject DmgNumPrefab = Resources.Load<GameObject>("InGame/Player/DMG Text");
-            GameObject DmgNumObj = Instantiate(DmgNumPrefab, DmgNumPrefab.transform.position, DmgNumPrefab.transform.rotation) as GameObject;
+            GameObject DmgNumObj = Instantiate(DmgNumPrefab, DmgNumPrefab.transform.position, DmgNumPrefab.transform.rotation);
             DmgNumObj.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
             DmgNumObj.GetComponent<Text>().text = "-" + Damage;
         }

@@ -127,7 +127,7 @@ public class GokuBlackRoseOfflineBot : MonoBehaviour
     IEnumerator S0()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S0");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = bot.Target;
 
@@ -181,7 +181,7 @@ public class GokuBlackRoseOfflineBot : MonoBehaviour
     IEnumerator S1()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S1/S1");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = bot.Target;
 
@@ -200,7 +200,7 @@ public class GokuBlackRoseOfflineBot : MonoBehaviour
     IEnumerator S2()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S2");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = bot.Target;
 
@@ -243,7 +243,7 @@ public class GokuBlackRoseOfflineBot : MonoBehaviour
     IEnumerator S3()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/GokuBlackRose/Skills/Prefabes/S3/S3");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = bot.Target;
 

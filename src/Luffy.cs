@@ -279,7 +279,7 @@ public class Luffy : MonoBehaviour
             S0Bool = false;
             Freezing = true;
             GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/Luffy/Skills/Prefabes/S0");
-            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
             Effectobj.transform.SetParent(transform, false);
             Effectobj.GetComponent<Target>().target = Target;
 
@@ -368,7 +368,7 @@ public class Luffy : MonoBehaviour
     IEnumerator S1()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/Luffy/Skills/Prefabes/S1");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = Target;
 
@@ -398,7 +398,7 @@ public class Luffy : MonoBehaviour
     IEnumerator S2()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/Luffy/Skills/Prefabes/S2");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = Target;
 
@@ -462,7 +462,7 @@ public class Luffy : MonoBehaviour
     IEnumerator S3()
     {
         GameObject EffectPrefabe = Resources.Load<GameObject>("Characters/Luffy/Skills/Prefabes/S3");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(transform, false);
         Effectobj.GetComponent<Target>().target = Target;
 

@@ -81,7 +81,7 @@ public class PartyChat : MonoBehaviour
                             Prefabe = Resources.Load<GameObject>("OutGame/UI/Chat/OtherMessege");
                         }
 
-                        var name = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation) as GameObject;
+                        var name = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
                         name.transform.SetParent(Position, false);
                         name.tag = "MSG";
                         name.GetComponent<MessegeInfo>().i = i;

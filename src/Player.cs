@@ -54,7 +54,7 @@ public class Player : MonoBehaviour {
 		anim = GetComponent<Animator> ();
 
         GameObject PlayerSoundsPrefab = Resources.Load<GameObject>("InGame/Player/PlayerSounds");
-        GameObject PlayerSoundsPrefabGO = (GameObject)Instantiate(PlayerSoundsPrefab, PlayerSoundsPrefab.transform.position, PlayerSoundsPrefab.transform.rotation);
+        GameObject PlayerSoundsPrefabGO = Instantiate(PlayerSoundsPrefab, PlayerSoundsPrefab.transform.position, PlayerSoundsPrefab.transform.rotation);
         PlayerSoundsPrefabGO.transform.SetParent(transform, false);
         playerSounds = PlayerSoundsPrefabGO.GetComponent<PlayerSounds>();
         

@@ -260,7 +260,7 @@ public class RoronoaZoro : MonoBehaviour
             S0Bool = false;
             Freezing = true;
             GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S0");
-            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+            GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
             Effectobj.transform.SetParent(this.transform, false);
             yield return new WaitForSeconds(1f);
             if (player != null)
@@ -352,7 +352,7 @@ public class RoronoaZoro : MonoBehaviour
     IEnumerator S1()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S1");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         // The 2.5 s wait lines the hit up with the effect.
         yield return new WaitForSeconds(2.5f);
@@ -376,7 +376,7 @@ public class RoronoaZoro : MonoBehaviour
     IEnumerator S2()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S2");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(0.5f);
         if (player != null)
@@ -434,7 +434,7 @@ public class RoronoaZoro : MonoBehaviour
     IEnumerator S3()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S3");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         // S3 waits 3.3 s and then lands one hit of base + random(1, 2 × base) - DEF.
         yield return new WaitForSeconds(3.3f);

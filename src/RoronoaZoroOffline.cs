@@ -80,7 +80,7 @@ public class RoronoaZoroOffline : MonoBehaviour
     IEnumerator S0()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S0");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(1f);
         // Same formula as online S0: base + random(1, base/n) - DEF, with n falling from 5 to 1
@@ -126,7 +126,7 @@ public class RoronoaZoroOffline : MonoBehaviour
     IEnumerator S1()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S1");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(2.5f);
         Damage = skills.S1 + Random.Range(1, skills.S1 * 1.5f) - playerData.DEF;
@@ -141,7 +141,7 @@ public class RoronoaZoroOffline : MonoBehaviour
     IEnumerator S2()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S2");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(0.5f);
         Damage = skills.S2 + Random.Range(1, skills.S2 / 4f) - playerData.DEF;
@@ -177,7 +177,7 @@ public class RoronoaZoroOffline : MonoBehaviour
     IEnumerator S3()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S3");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(3.3f);
         Damage = skills.S3 + Random.Range(1, skills.S3 * 2f) - playerData.DEF;
@@ -199,7 +199,7 @@ public class RoronoaZoroOffline : MonoBehaviour
         {
             player.bot.GetComponent<SkillsOffline>().HP -= Damage;
             GameObject DMGText_Prefabe = (GameObject)Resources.Load("InGame/Player/DMG Text");
-            GameObject DMGText_obj = Instantiate(DMGText_Prefabe, DMGText_Prefabe.transform.position, DMGText_Prefabe.transform.rotation) as GameObject;
+            GameObject DMGText_obj = Instantiate(DMGText_Prefabe, DMGText_Prefabe.transform.position, DMGText_Prefabe.transform.rotation);
             DMGText_obj.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
             DMGText_obj.GetComponent<UnityEngine.UI.Text>().text = "-" + Damage;
         }

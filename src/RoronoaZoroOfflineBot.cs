@@ -90,7 +90,7 @@ public class RoronoaZoroOfflineBot : MonoBehaviour
     IEnumerator S0()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S0");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(1f);
         // Uses DEF from the shared PlayerData, the same value the player's attacks use.
@@ -134,7 +134,7 @@ public class RoronoaZoroOfflineBot : MonoBehaviour
     IEnumerator S1()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S1");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(2.5f);
         Damage = skills.S1 + Random.Range(1, skills.S1 * 1.5f) - playerData.DEF;
@@ -149,7 +149,7 @@ public class RoronoaZoroOfflineBot : MonoBehaviour
     IEnumerator S2()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S2");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(0.5f);
         Damage = skills.S2 + Random.Range(1, skills.S2 / 4f) - playerData.DEF;
@@ -185,7 +185,7 @@ public class RoronoaZoroOfflineBot : MonoBehaviour
     IEnumerator S3()
     {
         GameObject EffectPrefabe = (GameObject)Resources.Load("Characters/RoronoaZoro/Skills/Prefabes/S3");
-        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation) as GameObject;
+        GameObject Effectobj = Instantiate(EffectPrefabe, EffectPrefabe.transform.position, EffectPrefabe.transform.rotation);
         Effectobj.transform.SetParent(this.transform, false);
         yield return new WaitForSeconds(3.3f);
         Damage = skills.S3 + Random.Range(1, skills.S3 * 2f) - playerData.DEF;

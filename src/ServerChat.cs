@@ -78,7 +78,7 @@ public class ServerChat : MonoBehaviour
                             Prefabe = Resources.Load<GameObject>("OutGame/UI/Chat/ServerOtherMessege");
                         }
 
-                        var name = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation) as GameObject;
+                        var name = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
                         name.transform.SetParent(Position, false);
                         name.tag = "MSG";
 
