@@ -20,8 +20,8 @@ public class AdsController : MonoBehaviour
 
     public string VedioRewardID = string.Empty;
     public string VedioID = string.Empty;
-    int ckickRewardAds;
-    int ckickNormalAd;
+    int rewardAdsRestarts;
+    int normalAdRestarts;
     int click;
 
     public int AdsRewardCrystal;
@@ -61,7 +61,7 @@ public class AdsController : MonoBehaviour
         {
             admob.Admob.Instance().showInterstitial();
             WatchingRewardAds = true;
-            ckickRewardAds = 0;
+            rewardAdsRestarts = 0;
             LoadingReward.SetActive(false);
             clickSetRewardAds = true;
             StartCoroutine(GetRewardAds());
@@ -76,9 +76,9 @@ public class AdsController : MonoBehaviour
     IEnumerator RestartRewardAd()
     {
         yield return new WaitForSeconds(0.01f);
-        if (ckickRewardAds < 500)
+        if (rewardAdsRestarts < 500)
         {
-            ckickRewardAds = ckickRewardAds + 1;
+            rewardAdsRestarts = rewardAdsRestarts + 1;
             SetRewardAds();
         }
         else
@@ -87,7 +87,7 @@ public class AdsController : MonoBehaviour
             clickSetRewardAds = true;
             LoadingReward.SetActive(false);
             clickSetRewardAds = true;
-            ckickRewardAds = 0;
+            rewardAdsRestarts = 0;
         }
     }
 
@@ -138,14 +138,14 @@ public class AdsController : MonoBehaviour
     IEnumerator RestartNormalAd()
     {
         yield return new WaitForSeconds(0.01f);
-        if (ckickNormalAd < 50)
+        if (normalAdRestarts < 50)
         {
-            ckickNormalAd = ckickNormalAd + 1;
+            normalAdRestarts = normalAdRestarts + 1;
             SetNormalAds();
         }
         else
         {
-            ckickNormalAd = 0;
+            normalAdRestarts = 0;
             GC.Restart();
         }
     }

@@ -75,18 +75,18 @@ public class FriendsChat : MonoBehaviour
                             Prefabe = Resources.Load<GameObject>("OutGame/UI/Chat/OtherMessege");
                         }
 
-                        var name = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
-                        name.transform.SetParent(Position, false);
-                        name.tag = "MSG";
-                        name.GetComponent<MessegeInfo>().i = i;
-                        name.GetComponent<MessegeInfo>().outGame = outGame;
+                        var msg = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
+                        msg.transform.SetParent(Position, false);
+                        msg.tag = "MSG";
+                        msg.GetComponent<MessegeInfo>().i = i;
+                        msg.GetComponent<MessegeInfo>().outGame = outGame;
 
-                        name.GetComponent<MessegeInfo>().MyName = playerData.Name;
-                        name.GetComponent<MessegeInfo>().Sender = GC.bring(saved[i], "Sender:");
-                        name.GetComponent<MessegeInfo>().Messege = GC.bring(saved[i], "Messege:");
-                        name.GetComponent<MessegeInfo>().PlayCharacter = GC.bring(saved[i], "PlayCharacter:");
+                        msg.GetComponent<MessegeInfo>().MyName = playerData.Name;
+                        msg.GetComponent<MessegeInfo>().Sender = GC.bring(saved[i], "Sender:");
+                        msg.GetComponent<MessegeInfo>().Messege = GC.bring(saved[i], "Messege:");
+                        msg.GetComponent<MessegeInfo>().PlayCharacter = GC.bring(saved[i], "PlayCharacter:");
 
-                        int.TryParse(GC.bring(saved[i], "VIP:"), out name.GetComponent<MessegeInfo>().VIP);
+                        int.TryParse(GC.bring(saved[i], "VIP:"), out msg.GetComponent<MessegeInfo>().VIP);
 
                     }
                 }

@@ -103,8 +103,8 @@ public class GameController : MonoBehaviour
             QualitySettings.SetQualityLevel(2, true);
 
         }
-        GameObject newPlayer = Instantiate(Resources.Load<GameObject>("OutGame/UI/Launcher"), Resources.Load<GameObject>("OutGame/UI/Launcher").transform.position, Resources.Load<GameObject>("OutGame/UI/Launcher").transform.rotation);
-        newPlayer.transform.SetParent(UIP, false);
+        GameObject launcher = Instantiate(Resources.Load<GameObject>("OutGame/UI/Launcher"), Resources.Load<GameObject>("OutGame/UI/Launcher").transform.position, Resources.Load<GameObject>("OutGame/UI/Launcher").transform.rotation);
+        launcher.transform.SetParent(UIP, false);
     }
 
     void Update()
@@ -156,9 +156,9 @@ public class GameController : MonoBehaviour
 
         DestroyOldScene();
 
-        GameObject OutGamePrefabe = Instantiate(Resources.Load<GameObject>("OutGame/UI/OutGame"), Resources.Load<GameObject>("OutGame/UI/OutGame").transform.position, Resources.Load<GameObject>("OutGame/UI/OutGame").transform.rotation);
-        OutGamePrefabe.transform.SetParent(UIP, false);
-        OutGameScene = OutGamePrefabe;
+        GameObject outGame = Instantiate(Resources.Load<GameObject>("OutGame/UI/OutGame"), Resources.Load<GameObject>("OutGame/UI/OutGame").transform.position, Resources.Load<GameObject>("OutGame/UI/OutGame").transform.rotation);
+        outGame.transform.SetParent(UIP, false);
+        OutGameScene = outGame;
 
         BackGroundMusic.Play();
     }    public void LoginRewardCharacter()
@@ -181,9 +181,9 @@ public class GameController : MonoBehaviour
 
         DestroyOldScene();
 
-        GameObject InGamePrefabe = Instantiate(Resources.Load<GameObject>("InGame/InGame"), Resources.Load<GameObject>("InGame/InGame").transform.position, Resources.Load<GameObject>("InGame/InGame").transform.rotation);
-        InGamePrefabe.transform.SetParent(UIP, false);
-        InGameScene = InGamePrefabe;
+        GameObject inGame = Instantiate(Resources.Load<GameObject>("InGame/InGame"), Resources.Load<GameObject>("InGame/InGame").transform.position, Resources.Load<GameObject>("InGame/InGame").transform.rotation);
+        inGame.transform.SetParent(UIP, false);
+        InGameScene = inGame;
     }
 
     public void DestroyOldScene()

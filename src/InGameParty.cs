@@ -28,11 +28,11 @@ public class InGameParty : MonoBehaviour {
 		{
 			if (GC.bring(serverData.list[i], "Party:") != "null" && GC.bring(serverData.list[i], "Party:") == playerData.Party && GC.bring(serverData.list[i], "Name:") != playerData.Name)
 			{
-				GameObject taskList = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
-				taskList.transform.SetParent(Prefabe.transform.parent, false);
-				taskList.SetActive(true);
+				GameObject member = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
+				member.transform.SetParent(Prefabe.transform.parent, false);
+				member.SetActive(true);
 				
-				taskList.GetComponent<InGamePartyInfo>().i = i;
+				member.GetComponent<InGamePartyInfo>().i = i;
 				
 			}
 		}

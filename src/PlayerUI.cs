@@ -225,17 +225,17 @@ public class PlayerUI : MonoBehaviour
                 if (oldHP < player.HP)
                 {
                     GameObject DMGText = Resources.Load("InGame/Player/DMG Text") as GameObject;
-                    GameObject TTT = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
-                    TTT.transform.SetParent(player.playerCanvas.gameObject.transform, false);
-                    TTT.GetComponent<Text>().text = "+" + (player.HP - oldHP);
-                    TTT.GetComponent<Text>().color = Color.green;
+                    GameObject _DMGText = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
+                    _DMGText.transform.SetParent(player.playerCanvas.gameObject.transform, false);
+                    _DMGText.GetComponent<Text>().text = "+" + (player.HP - oldHP);
+                    _DMGText.GetComponent<Text>().color = Color.green;
                 } else
                 {
                     GameObject DMGText = Resources.Load("InGame/Player/DMG Text") as GameObject;
-                    GameObject TTT = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
-                    TTT.transform.SetParent(player.playerCanvas.gameObject.transform, false);
-                    TTT.GetComponent<Text>().text = "-" + (oldHP - player.HP);
-                    TTT.GetComponent<Text>().color = Color.red;
+                    GameObject _DMGText = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
+                    _DMGText.transform.SetParent(player.playerCanvas.gameObject.transform, false);
+                    _DMGText.GetComponent<Text>().text = "-" + (oldHP - player.HP);
+                    _DMGText.GetComponent<Text>().color = Color.red;
                 }
                 oldHP = player.HP;
             }

@@ -183,12 +183,12 @@ public class RoronoaZoro : MonoBehaviour
                 if (player.IsDead)
                 {
                     StopAllCoroutines();
-                    Transform[] Child = GetComponentsInChildren<Transform>();
-                    foreach (Transform Children in Child)
+                    Transform[] childs = GetComponentsInChildren<Transform>();
+                    foreach (Transform child in childs)
                     {
-                        if (Children.gameObject.name.Contains("S0") || Children.gameObject.name.Contains("S1") || Children.gameObject.name.Contains("S2") || Children.gameObject.name.Contains("S3"))
+                        if (child.gameObject.name.Contains("S0") || child.gameObject.name.Contains("S1") || child.gameObject.name.Contains("S2") || child.gameObject.name.Contains("S3"))
                         {
-                            Destroy(Children.gameObject);
+                            Destroy(child.gameObject);
                         }
                     }
                 }
@@ -198,12 +198,12 @@ public class RoronoaZoro : MonoBehaviour
                 if (OtherPlayer.IsDead)
                 {
                     StopAllCoroutines();
-                    Transform[] Child = GetComponentsInChildren<Transform>();
-                    foreach (Transform Children in Child)
+                    Transform[] childs = GetComponentsInChildren<Transform>();
+                    foreach (Transform child in childs)
                     {
-                        if (Children.gameObject.name.Contains("S0") || Children.gameObject.name.Contains("S1") || Children.gameObject.name.Contains("S2") || Children.gameObject.name.Contains("S3"))
+                        if (child.gameObject.name.Contains("S0") || child.gameObject.name.Contains("S1") || child.gameObject.name.Contains("S2") || child.gameObject.name.Contains("S3"))
                         {
-                            Destroy(Children.gameObject);
+                            Destroy(child.gameObject);
                         }
                     }
                 }

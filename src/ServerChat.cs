@@ -78,13 +78,13 @@ public class ServerChat : MonoBehaviour
                             Prefabe = Resources.Load<GameObject>("OutGame/UI/Chat/ServerOtherMessege");
                         }
 
-                        var name = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
-                        name.transform.SetParent(Position, false);
-                        name.tag = "MSG";
+                        var msg = Instantiate(Prefabe, Prefabe.transform.position, Prefabe.transform.rotation);
+                        msg.transform.SetParent(Position, false);
+                        msg.tag = "MSG";
 
-                        name.GetComponent<ServerMsg>().MyName = playerData.Name;
-                        name.GetComponent<ServerMsg>().Sender = GC.bring(saved[i], "Sender:");
-                        name.GetComponent<ServerMsg>().Messege = GC.bring(saved[i], "Messege:");
+                        msg.GetComponent<ServerMsg>().MyName = playerData.Name;
+                        msg.GetComponent<ServerMsg>().Sender = GC.bring(saved[i], "Sender:");
+                        msg.GetComponent<ServerMsg>().Messege = GC.bring(saved[i], "Messege:");
                     }
                 }
             }

@@ -93,10 +93,10 @@ public class ServerData : MonoBehaviour
                             _Player.GetComponent<OtherPlayer>().i = i;
 
                             // GameObject Canvas
-                            GameObject PlayerUI = Resources.Load<GameObject>("InGame/Player/Canvas");
-                            GameObject _PlayerUI = Instantiate(PlayerUI, PlayerUI.transform.position, PlayerUI.transform.rotation);
-                            _PlayerUI.transform.SetParent(_Player.transform, false);
-                            _Player.GetComponent<OtherPlayer>().playerCanvas = _PlayerUI.GetComponent<PlayerCanvas>();
+                            GameObject Canvas = Resources.Load<GameObject>("InGame/Player/Canvas");
+                            GameObject _Canvas = Instantiate(Canvas, Canvas.transform.position, Canvas.transform.rotation);
+                            _Canvas.transform.SetParent(_Player.transform, false);
+                            _Player.GetComponent<OtherPlayer>().playerCanvas = _Canvas.GetComponent<PlayerCanvas>();
 
                             // GameObject Map UI
                             if (GC.bring(list[i], "Party:") != "null" && GC.bring(list[i], "Party:") == playerData.Party)
@@ -138,10 +138,10 @@ public class ServerData : MonoBehaviour
                                 _Player.tag = "Player";
 
                                 // GameObject Canvas
-                                GameObject PlayerUI = Resources.Load<GameObject>("InGame/Player/Canvas");
-                                GameObject _PlayerUI = Instantiate(PlayerUI, PlayerUI.transform.position, PlayerUI.transform.rotation);
-                                _PlayerUI.transform.SetParent(_Player.transform, false);
-                                _Player.GetComponent<Player>().playerCanvas = _PlayerUI.GetComponent<PlayerCanvas>();
+                                GameObject Canvas = Resources.Load<GameObject>("InGame/Player/Canvas");
+                                GameObject _Canvas = Instantiate(Canvas, Canvas.transform.position, Canvas.transform.rotation);
+                                _Canvas.transform.SetParent(_Player.transform, false);
+                                _Player.GetComponent<Player>().playerCanvas = _Canvas.GetComponent<PlayerCanvas>();
 
                                 inGame.inGameEnv.map.m_Target = _Player;
 
