@@ -161,7 +161,9 @@ public class GameController : MonoBehaviour
         OutGameScene = outGame;
 
         BackGroundMusic.Play();
-    }    public void LoginRewardCharacter()
+    }
+
+    public void LoginRewardCharacter()
     {
         LoginRewardCharacterNameText.text = LoginRewardCharacterName;
         LoginRewardCharacterAvatar.sprite = Resources.Load<Sprite>("Characters/"+ LoginRewardCharacterName + "/" + LoginRewardCharacterName);

@@ -86,7 +86,7 @@ public class OfflineModeController : MonoBehaviour
 		for (int i = 1; i <= 19; i++)
 		{
 			random++;
-			randomCharacter = Random.Range(0, 4);
+			randomCharacter = Random.Range(0, charactersList.Length);
 			GameObject botPrefabe = Resources.Load<GameObject>("Characters/" + charactersList[randomCharacter] + "/" + charactersList[randomCharacter]);
 			GameObject bot = Instantiate(botPrefabe, botPrefabe.transform.position, botPrefabe.transform.rotation);
 			bot.transform.SetParent(inGameEnv.playerPositions[random].transform, false);

@@ -400,7 +400,7 @@ public class PlayerUI : MonoBehaviour
                     int.TryParse(GC.bring(serverData.list[i], "Killed:"), out partyKills[partyKillsI += 1]);
                 }
             }
-            for (int i = 0; i <= 4; i++)
+            for (int i = 0; i <= partyKills.Length - 1; i++)
             {
                 if (Killed < partyKills[i])
                 {

@@ -204,10 +204,9 @@ public class YoRHa : MonoBehaviour
                     Transform[] transforms = GetComponentsInChildren<Transform>();
                     foreach (Transform currentChild in transforms)
                     {
-                        GameObject childGameObject = currentChild.gameObject;
                         // Any child whose name contains S0 to S3 matches, including effect
                         // children with longer names.
-                        if (childGameObject.name.Contains("S") && (childGameObject.name.Contains("S0") || childGameObject.name.Contains("S1") || childGameObject.name.Contains("S2") || childGameObject.name.Contains("S3")))
+                        if (currentChild.gameObject.name.Contains("S0") || currentChild.gameObject.name.Contains("S1") || currentChild.gameObject.name.Contains("S2") || currentChild.gameObject.name.Contains("S3"))
                         {
                             Destroy(currentChild.gameObject);
                         }
@@ -223,8 +222,7 @@ public class YoRHa : MonoBehaviour
                     Transform[] transforms = GetComponentsInChildren<Transform>();
                     foreach (Transform currentChild in transforms)
                     {
-                        GameObject childGameObject = currentChild.gameObject;
-                        if (childGameObject.name.Contains("S0") || childGameObject.name.Contains("S1") || childGameObject.name.Contains("S2") || childGameObject.name.Contains("S3"))
+                        if (currentChild.gameObject.name.Contains("S0") || currentChild.gameObject.name.Contains("S1") || currentChild.gameObject.name.Contains("S2") || currentChild.gameObject.name.Contains("S3"))
                         {
                             Destroy(currentChild.gameObject);
                         }
