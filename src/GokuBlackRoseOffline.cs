@@ -204,10 +204,10 @@ public class GokuBlackRoseOffline : MonoBehaviour {
         if(player.bot != null)
         {
             player.bot.GetComponent<SkillsOffline>().HP -= Damage;
-            GameObject DmgNumPrefab = Resources.Load<GameObject>("InGame/Player/DMG Text");
-            GameObject DmgNumObj = Instantiate(DmgNumPrefab, DmgNumPrefab.transform.position, DmgNumPrefab.transform.rotation);
-            DmgNumObj.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
-            DmgNumObj.GetComponent<Text>().text = "-" + Damage;
+            GameObject DMGText = Resources.Load<GameObject>("InGame/Player/DMG Text");
+            GameObject _DMGText = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
+            _DMGText.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
+            _DMGText.GetComponent<Text>().text = "-" + Damage;
         }
         else
         {

@@ -251,10 +251,10 @@ public class LuffyOffline : MonoBehaviour
         if (player.bot != null)
         {
             player.bot.GetComponent<SkillsOffline>().HP -= Damage;
-            var TextPrefabe = Resources.Load<GameObject>("InGame/Player/DMG Text");
-            GameObject DMG = Instantiate(TextPrefabe, TextPrefabe.transform.position, TextPrefabe.transform.rotation);
-            DMG.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
-            DMG.GetComponent<Text>().text = "-" + Damage;
+            GameObject DMGText = Resources.Load<GameObject>("InGame/Player/DMG Text");
+            GameObject _DMGText = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
+            _DMGText.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
+            _DMGText.GetComponent<Text>().text = "-" + Damage;
         }
         else
         {

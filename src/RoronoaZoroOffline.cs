@@ -198,10 +198,10 @@ public class RoronoaZoroOffline : MonoBehaviour
         if (player.bot != null)
         {
             player.bot.GetComponent<SkillsOffline>().HP -= Damage;
-            GameObject DMGText_Prefabe = (GameObject)Resources.Load("InGame/Player/DMG Text");
-            GameObject DMGText_obj = Instantiate(DMGText_Prefabe, DMGText_Prefabe.transform.position, DMGText_Prefabe.transform.rotation);
-            DMGText_obj.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
-            DMGText_obj.GetComponent<UnityEngine.UI.Text>().text = "-" + Damage;
+            GameObject DMGText = (GameObject)Resources.Load("InGame/Player/DMG Text");
+            GameObject _DMGText = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
+            _DMGText.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
+            _DMGText.GetComponent<UnityEngine.UI.Text>().text = "-" + Damage;
         }
         else
         {

@@ -252,9 +252,9 @@ public class YoRHaOffline : MonoBehaviour
         {
             player.bot.GetComponent<SkillsOffline>().HP -= Damage;
             GameObject DMGText = Resources.Load<GameObject>("InGame/Player/DMG Text");
-            GameObject Effect = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
-            Effect.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
-            Effect.GetComponent<UnityEngine.UI.Text>().text = "-" + Damage;
+            GameObject _DMGText = Instantiate(DMGText, DMGText.transform.position, DMGText.transform.rotation);
+            _DMGText.transform.SetParent(player.bot.playerCanvas.gameObject.transform, false);
+            _DMGText.GetComponent<UnityEngine.UI.Text>().text = "-" + Damage;
         }
         else
         {
